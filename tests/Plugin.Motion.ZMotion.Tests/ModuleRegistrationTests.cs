@@ -1,0 +1,27 @@
+using BRAVANIA.Motion.Abstractions;
+using Plugin.Motion.ZMotion;
+using Plugin.Motion.ZMotion.Drivers;
+using Prism.Ioc;
+using Xunit;
+
+namespace Plugin.Motion.ZMotion.Tests;
+
+public class ModuleRegistrationTests
+{
+    [Fact]
+    public void RegisterTypes_ResolvesOneCardPlainAndKeyed_AndTheFactory()
+    {
+        var container = new ContainerExtension();
+        var module = (ZMotionModule)Activator.CreateInstance(typeof(ZMotionModule))!;
+
+        module.RegisterTypes(container);
+        module.OnInitialized(container);
+
+        var plain = container.Resolve(typeof(IMotionCard));
+        var keyed = container.Resolve(typeof(IMotionCard), "ZMotion");
+        Assert.IsType<ZMotionZmcCard>(plain);
+        Assert.Same(plain, keyed);
+        Assert.Same(plain, container.Resolve(typeof(ZMotionZmcCard)));
+        Assert.Equal("ZMotion", ((IMotionCardFactory)container.Resolve(typeof(IMotionCardFactory))).CardType);
+    }
+}
