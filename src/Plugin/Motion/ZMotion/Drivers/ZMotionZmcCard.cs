@@ -928,9 +928,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
     private void RefreshHomeState(int axisNo, int rawStatus)
     {
         if (axisNo < 0 || axisNo >= _homed.Length) return;
-        // Bit 1 set drops all home tracking, so the axis reads as not homed while that bit stays
-        // set.
-        if ((rawStatus & (1 << 1)) != 0)
+        // Bit 1 clear (servo not ready) drops all home tracking, so the axis reads as not homed
+        // while the servo is off.
+        if ((rawStatus & (1 << 1)) == 0)
         {
             ClearHomeTracking(axisNo);
             return;
@@ -1069,8 +1069,6 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         {
             _logger?.Info($"初始化正运动控制器 COM{comId}");
 
-            // This path neither queries hardware counts nor rebuilds the axis arrays, so they keep
-            // their current size.
             int result = ZAux.ZAux_OpenCom(comId, out _handle);
             // A zero handle is treated as a failure even when the result code is 0. In that case 0
             // is returned, but the card is not marked initialized.
@@ -1079,6 +1077,11 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
                 _logger?.Error($"正运动控制器串口连接失败: 错误码={result}");
                 return result;
             }
+
+            // As in Initialize: query the controller's counts and rebuild the axes before the card
+            // is marked initialized.
+            QueryHardwareCounts();
+            BuildAxisCollection();
 
             _initialized = true;
             ApplyAxisParamsToCard();
