@@ -74,6 +74,8 @@ internal sealed class ZmcController
 
         if (!_axes[0].Values.ContainsKey(name)) return InvalidArgument;
         if (index >= _axes.Length) return AxisError;
+        // An input number names one of the controller's inputs; a negative one means none.
+        if (name.EndsWith("_IN") && value >= _outputs.Length) return InvalidArgument;
         // A new DPOS redefines where the axis stands, so a move in progress ends there.
         if (name == "DPOS") _axes[index].Path = null;
         _axes[index].Values[name] = value;

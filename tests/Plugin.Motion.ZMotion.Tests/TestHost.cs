@@ -1,3 +1,4 @@
+using System.Globalization;
 using BRAVANIA.Motion.Abstractions;
 using BRAVANIA.Motion.Models;
 using Plugin.Motion.ZMotion.Drivers;
@@ -56,6 +57,15 @@ internal static class TestHost
             Assert.Equal(0, card.SetPosition(axis, 0));
             Assert.Equal(0, card.SetServo(axis, 0));
         }
+    }
+
+    /// <summary>
+    /// 向控制器查询一个数值。
+    /// </summary>
+    public static double Ask(ZMotionZmcCard card, string query)
+    {
+        Assert.Equal(0, card.ExecuteCommand(query, out string response));
+        return double.Parse(response, CultureInfo.InvariantCulture);
     }
 
     public static void WaitStopped(IMotionCard card, params int[] axes)
