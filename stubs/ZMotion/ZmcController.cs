@@ -55,7 +55,7 @@ internal sealed class ZmcController
         }
 
         if (name is not ("AXISSTATUS" or "VP_SPEED") && !_axes[0].Values.ContainsKey(name)) return InvalidArgument;
-        if (index >= _axes.Length) return AxisError;
+        if (!IsAxis(index)) return AxisError;
         var axis = _axes[index];
         value = name switch { "AXISSTATUS" => Status(axis), "VP_SPEED" => axis.Speed(_now), _ => axis.Values[name] };
         return 0;
@@ -73,7 +73,7 @@ internal sealed class ZmcController
         }
 
         if (!_axes[0].Values.ContainsKey(name)) return InvalidArgument;
-        if (index >= _axes.Length) return AxisError;
+        if (!IsAxis(index)) return AxisError;
         // An input number names one of the controller's inputs; a negative one means none.
         if (name.EndsWith("_IN") && value >= _outputs.Length) return InvalidArgument;
         // A new DPOS redefines where the axis stands, so a move in progress ends there.
@@ -88,7 +88,7 @@ internal sealed class ZmcController
     public int Move(int[] axes, double[] values, bool relative)
     {
         if (axes.Length == 0 || axes.Length != values.Length || axes.Distinct().Count() != axes.Length) return InvalidArgument;
-        if (axes.Any(a => a < 0 || a >= _axes.Length)) return AxisError;
+        if (!axes.All(IsAxis)) return AxisError;
         double speed = _axes[axes[0]].Values["SPEED"];
         if (speed <= 0) return InvalidArgument;
 
@@ -100,7 +100,7 @@ internal sealed class ZmcController
 
     public int Vmove(int axis, int direction)
     {
-        if (axis < 0 || axis >= _axes.Length) return AxisError;
+        if (!IsAxis(axis)) return AxisError;
         double velocity = Math.Sign(direction) * _axes[axis].Values["SPEED"];
         if (velocity == 0) return InvalidArgument;
         double from = _axes[axis].Position;
@@ -112,7 +112,7 @@ internal sealed class ZmcController
     /// </summary>
     public int Datum(int axis, int mode)
     {
-        if (axis < 0 || axis >= _axes.Length) return AxisError;
+        if (!IsAxis(axis)) return AxisError;
         var values = _axes[axis].Values;
         if (mode is < 0 or > 6 || values["SPEED"] <= 0 || values["CREEP"] <= 0) return InvalidArgument;
 
@@ -129,7 +129,7 @@ internal sealed class ZmcController
 
     public int Cancel(int axis, int mode)
     {
-        if (axis < 0 || axis >= _axes.Length) return AxisError;
+        if (!IsAxis(axis)) return AxisError;
         if (mode is < 0 or > 3) return InvalidArgument;
         _axes[axis].Path = null;
         return 0;
@@ -245,6 +245,8 @@ internal sealed class ZmcController
         if (alarmInput >= 0 && alarmInput < _outputs.Length && _outputs[alarmInput] != 0) status |= 1 << 7;
         return status;
     }
+
+    private bool IsAxis(int axis) => axis >= 0 && axis < _axes.Length;
 
     private double[]? Port(string name) => name switch
     {

@@ -1,7 +1,5 @@
 using BRAVANIA.Motion.Abstractions;
-using Plugin.Motion.ZMotion;
 using Plugin.Motion.ZMotion.Drivers;
-using Prism.Ioc;
 using Xunit;
 
 namespace Plugin.Motion.ZMotion.Tests;
@@ -11,11 +9,7 @@ public class ModuleRegistrationTests
     [Fact]
     public void RegisterTypes_ResolvesOneCardPlainAndKeyed_AndTheFactory()
     {
-        var container = new ContainerExtension();
-        var module = (ZMotionModule)Activator.CreateInstance(typeof(ZMotionModule))!;
-
-        module.RegisterTypes(container);
-        module.OnInitialized(container);
+        var container = TestHost.Container();
 
         var plain = container.Resolve(typeof(IMotionCard));
         var keyed = container.Resolve(typeof(IMotionCard), "ZMotion");

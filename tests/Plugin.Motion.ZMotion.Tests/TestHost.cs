@@ -18,14 +18,19 @@ internal static class TestHost
 {
     public const string Address = "127.0.0.1";
 
-    public static IMotionCardFactory Factory()
+    /// <summary>
+    /// 像宿主一样以无参构造创建模块，注册类型并初始化。
+    /// </summary>
+    public static ContainerExtension Container()
     {
         var container = new ContainerExtension();
         var module = (IModule)Activator.CreateInstance(typeof(ZMotionModule))!;
         module.RegisterTypes(container);
         module.OnInitialized(container);
-        return (IMotionCardFactory)container.Resolve(typeof(IMotionCardFactory));
+        return container;
     }
+
+    public static IMotionCardFactory Factory() => (IMotionCardFactory)Container().Resolve(typeof(IMotionCardFactory));
 
     /// <summary>
     /// 1000 脉冲/mm、软限位 ±1000 mm 的快速轴参数。
