@@ -20,6 +20,9 @@ public class AxisTests
         Assert.Equal(0, card.Initialize());
 
         Assert.Equal("A1", card.Axes[1].Name);
+        // Axis 1 keeps its own 2000 pulses per mm, whatever the other axes use.
+        Assert.Equal(0, card.SetPosition(1, 10));
+        Assert.Equal(20_000, Ask(card, "?DPOS(1)"));
         Assert.Equal(new double[] { 4, 2000, 100_000, 200_000, 400_000, 400_000, 20_000, 200_000, -200_000 },
             new[] { "ATYPE", "UNITS", "SPEED", "ACCEL", "DECEL", "FASTDEC", "CREEP", "FS_LIMIT", "RS_LIMIT" }.Select(name => Ask(card, $"?{name}(1)")));
 

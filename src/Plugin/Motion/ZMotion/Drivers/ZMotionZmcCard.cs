@@ -208,6 +208,12 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         if (_initialized) Close();
     }
 
+    /// <summary>
+    /// 该轴的脉冲当量（脉冲/mm）：取其 AxisParam.PulsePerMm，未设置（≤0）时用 PulseEquiv。
+    /// </summary>
+    private double AxisPulseEquiv(int axisNo) =>
+        axisNo >= 0 && axisNo < _axisParams.Count && _axisParams[axisNo].PulsePerMm > 0 ? _axisParams[axisNo].PulsePerMm : PulseEquiv;
+
     private void ApplyAxisParamsToCard()
     {
         // Until parameters have been supplied, nothing is written to the card.
@@ -221,7 +227,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             var param = _axisParams[axis];
             // Zero or negative PulsePerMm falls back to PulseEquiv. For example, with PulsePerMm
             // 0, PulseEquiv 1000 and MaxVelocityMmPerSec 50, the speed written is 50 000 pulses/s.
-            double pulsePerMm = param.PulsePerMm > 0 ? param.PulsePerMm : PulseEquiv;
+            double pulsePerMm = AxisPulseEquiv(axis);
             // Start speed is clamped to at least 0, and max speed is raised to at least the start
             // speed, so the card never gets a start speed above its max speed.
             double startingVelocity = Math.Max(0, param.StartingVelocity * pulsePerMm);
@@ -262,11 +268,6 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
                 ["ZAux_Direct_SetSpeed"] = ZAux.ZAux_Direct_SetSpeed(_handle, axis, (float)maxVelocity),
                 ["ZAux_Direct_SetCreep"] = ZAux.ZAux_Direct_SetCreep(_handle, axis, (float)Math.Min(creepVelocity, maxVelocity))
             };
-            // PulseEquiv is overwritten on every loop pass, so after this method it holds the last
-            // configured axis's pulses per mm. Every move and position conversion on every axis
-            // then uses that one factor.
-            PulseEquiv = pulsePerMm;
-
             var failed = results.Where(x => x.Value != 0).ToArray();
             if (failed.Length > 0)
             {
@@ -290,21 +291,21 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             _logger?.Debug($"[ZMotion] 轴{axisNo} 绝对运动 -> {position}mm, 速度={maxVelocity}mm/s");
 
             // 设置起始速度
-            int ret1 = ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * PulseEquiv));
+            int ret1 = ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * AxisPulseEquiv(axisNo)));
 
             // 设置速度
-            int ret2 = ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(maxVelocity * PulseEquiv));
+            int ret2 = ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(maxVelocity * AxisPulseEquiv(axisNo)));
 
             // 设置加速度
-            float accel = acceleration > 0 ? (float)(acceleration * PulseEquiv) : DefaultAccel;
+            float accel = acceleration > 0 ? (float)(acceleration * AxisPulseEquiv(axisNo)) : DefaultAccel;
             int ret3 = ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
 
             // 设置减速度
-            float decel = deceleration > 0 ? (float)(deceleration * PulseEquiv) : DefaultDecel;
+            float decel = deceleration > 0 ? (float)(deceleration * AxisPulseEquiv(axisNo)) : DefaultDecel;
             int ret4 = ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
             // 执行绝对运动
-            float targetPos = (float)(position * PulseEquiv);
+            float targetPos = (float)(position * AxisPulseEquiv(axisNo));
             int result = ZAux.ZAux_Direct_Single_MoveAbs(_handle, axisNo, targetPos);
 
             if (result != 0)
@@ -331,18 +332,18 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             _logger?.Debug($"[ZMotion] 轴{axisNo} 相对运动 -> {distance}mm");
 
             // 设置速度参数
-            ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * PulseEquiv));
+            ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * AxisPulseEquiv(axisNo)));
             // The absolute value is taken, because the direction comes from the sign of distance.
-            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(Math.Abs(maxVelocity) * PulseEquiv));
+            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(Math.Abs(maxVelocity) * AxisPulseEquiv(axisNo)));
 
-            float accel = acceleration > 0 ? (float)(acceleration * PulseEquiv) : DefaultAccel;
+            float accel = acceleration > 0 ? (float)(acceleration * AxisPulseEquiv(axisNo)) : DefaultAccel;
             ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
 
-            float decel = deceleration > 0 ? (float)(deceleration * PulseEquiv) : DefaultDecel;
+            float decel = deceleration > 0 ? (float)(deceleration * AxisPulseEquiv(axisNo)) : DefaultDecel;
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
             // 执行相对运动
-            float dist = (float)(distance * PulseEquiv);
+            float dist = (float)(distance * AxisPulseEquiv(axisNo));
             int result = ZAux.ZAux_Direct_Single_Move(_handle, axisNo, dist);
 
             if (result != 0)
@@ -371,12 +372,12 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             int direction = maxVelocity >= 0 ? 1 : -1;
             _logger?.Debug($"[ZMotion] 轴{axisNo} JOG运动, 方向={direction}, 速度={maxVelocity}mm/s");
 
-            ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * PulseEquiv));
-            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(Math.Abs(maxVelocity) * PulseEquiv));
+            ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * AxisPulseEquiv(axisNo)));
+            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(Math.Abs(maxVelocity) * AxisPulseEquiv(axisNo)));
 
-            float accel = acceleration > 0 ? (float)(acceleration * PulseEquiv) : DefaultAccel;
+            float accel = acceleration > 0 ? (float)(acceleration * AxisPulseEquiv(axisNo)) : DefaultAccel;
             // When no decel is given, it falls back to the resolved accel, not to DefaultDecel.
-            float decel = deceleration > 0 ? (float)(deceleration * PulseEquiv) : accel;
+            float decel = deceleration > 0 ? (float)(deceleration * AxisPulseEquiv(axisNo)) : accel;
             ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
@@ -440,14 +441,14 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
                 _logger?.Warn($"[ZMotion] HomeMove 当前不支持安全同步应用回零偏移，已忽略 Offset={offsetMm}mm");
 
             // 设置回零参数：快回速度 + 爬行速度
-            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(velocity * PulseEquiv));
-            // Creep is fixed at 10% of the homing speed. For example, 20 mm/s with PulseEquiv 1000
-            // gives 2000 pulses/s.
-            ZAux.ZAux_Direct_SetCreep(_handle, axisNo, (float)(velocity * 0.1 * PulseEquiv));
+            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(velocity * AxisPulseEquiv(axisNo)));
+            // Creep is fixed at 10% of the homing speed. For example, 20 mm/s on an axis with 1000
+            // pulses per mm gives 2000 pulses/s.
+            ZAux.ZAux_Direct_SetCreep(_handle, axisNo, (float)(velocity * 0.1 * AxisPulseEquiv(axisNo)));
 
-            float accel = acceleration > 0 ? (float)(acceleration * PulseEquiv) : DefaultAccel;
+            float accel = acceleration > 0 ? (float)(acceleration * AxisPulseEquiv(axisNo)) : DefaultAccel;
             // When no decel is given, it falls back to the resolved accel, not to DefaultDecel.
-            float decel = deceleration > 0 ? (float)(deceleration * PulseEquiv) : accel;
+            float decel = deceleration > 0 ? (float)(deceleration * AxisPulseEquiv(axisNo)) : accel;
             ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
@@ -554,9 +555,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         try
         {
-            float maxVel = (float)(request.Velocity.MaxVelocity * PulseEquiv);
-            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * PulseEquiv) : DefaultAccel;
-            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * PulseEquiv) : accel;
+            float maxVel = (float)(request.Velocity.MaxVelocity * AxisPulseEquiv(request.Axes[0]));
+            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * AxisPulseEquiv(request.Axes[0])) : DefaultAccel;
+            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * AxisPulseEquiv(request.Axes[0])) : accel;
 
             // Speed, accel and decel are written only to the first listed axis. The other axes'
             // own settings are not changed here.
@@ -567,7 +568,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
             // 转换所有轴的坐标
             int[] axes = request.Axes.ToArray();
-            float[] positions = request.TargetPositions.Select(p => (float)(p * PulseEquiv)).ToArray();
+            float[] positions = request.TargetPositions.Select((p, i) => (float)(p * AxisPulseEquiv(request.Axes[i]))).ToArray();
 
             _logger?.Debug($"[ZMotion] 直线插补: 轴=[{string.Join(",", request.Axes)}], 位置=[{string.Join(",", request.TargetPositions)}], 速度={request.Velocity.MaxVelocity}mm/s");
 
@@ -593,9 +594,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         try
         {
-            float maxVel = (float)(request.Velocity.MaxVelocity * PulseEquiv);
-            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * PulseEquiv) : DefaultAccel;
-            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * PulseEquiv) : accel;
+            float maxVel = (float)(request.Velocity.MaxVelocity * AxisPulseEquiv(request.AxisX));
+            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * AxisPulseEquiv(request.AxisX)) : DefaultAccel;
+            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * AxisPulseEquiv(request.AxisX)) : accel;
 
             // Only AxisX gets the speed settings. The axis numbers are put into the BASE line
             // unchecked.
@@ -604,10 +605,10 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
-            float endX = (float)(request.EndX * PulseEquiv);
-            float endY = (float)(request.EndY * PulseEquiv);
-            float centerX = (float)(request.CenterX * PulseEquiv);
-            float centerY = (float)(request.CenterY * PulseEquiv);
+            float endX = (float)(request.EndX * AxisPulseEquiv(request.AxisX));
+            float endY = (float)(request.EndY * AxisPulseEquiv(request.AxisY));
+            float centerX = (float)(request.CenterX * AxisPulseEquiv(request.AxisX));
+            float centerY = (float)(request.CenterY * AxisPulseEquiv(request.AxisY));
             // Clockwise is sent as 1 and counter-clockwise as -1 in the last MOVECIRC argument.
             int dir = request.Clockwise ? 1 : -1;
 
@@ -641,9 +642,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         try
         {
-            float maxVel = (float)(request.Velocity.MaxVelocity * PulseEquiv);
-            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * PulseEquiv) : DefaultAccel;
-            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * PulseEquiv) : accel;
+            float maxVel = (float)(request.Velocity.MaxVelocity * AxisPulseEquiv(request.Axes[0]));
+            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * AxisPulseEquiv(request.Axes[0])) : DefaultAccel;
+            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * AxisPulseEquiv(request.Axes[0])) : accel;
 
             int axisNo = request.Axes[0];
             ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, maxVel);
@@ -651,7 +652,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
             int[] axes = request.Axes.ToArray();
-            float[] positions = request.TargetPositions.Select(p => (float)(p * PulseEquiv)).ToArray();
+            float[] positions = request.TargetPositions.Select((p, i) => (float)(p * AxisPulseEquiv(request.Axes[i]))).ToArray();
 
             _logger?.Debug($"[ZMotion] 多轴绝对PTP: 轴=[{string.Join(",", request.Axes)}], 位置=[{string.Join(",", request.TargetPositions)}], 速度={request.Velocity.MaxVelocity}mm/s");
 
@@ -678,9 +679,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         try
         {
-            float maxVel = (float)(request.Velocity.MaxVelocity * PulseEquiv);
-            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * PulseEquiv) : DefaultAccel;
-            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * PulseEquiv) : accel;
+            float maxVel = (float)(request.Velocity.MaxVelocity * AxisPulseEquiv(request.Axes[0]));
+            float accel = request.Velocity.Acceleration is > 0 ? (float)(request.Velocity.Acceleration.Value * AxisPulseEquiv(request.Axes[0])) : DefaultAccel;
+            float decel = request.Velocity.Deceleration is > 0 ? (float)(request.Velocity.Deceleration.Value * AxisPulseEquiv(request.Axes[0])) : accel;
 
             int axisNo = request.Axes[0];
             ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, maxVel);
@@ -688,7 +689,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
             int[] axes = request.Axes.ToArray();
-            float[] distances = request.TargetPositions.Select(d => (float)(d * PulseEquiv)).ToArray();
+            float[] distances = request.TargetPositions.Select((d, i) => (float)(d * AxisPulseEquiv(request.Axes[i]))).ToArray();
 
             _logger?.Debug($"[ZMotion] 多轴相对PTP: 轴=[{string.Join(",", request.Axes)}], 距离=[{string.Join(",", request.TargetPositions)}], 速度={request.Velocity.MaxVelocity}mm/s");
 
@@ -802,9 +803,9 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         {
             float pos = 0;
             int result = ZAux.ZAux_Direct_GetDpos(_handle, axisNo, ref pos);
-            // The card reports pulses. Dividing by PulseEquiv gives mm; for example, 25 000 / 1000
-            // = 25 mm.
-            position = pos / PulseEquiv;
+            // The card reports pulses. Dividing by the axis's pulses per mm gives mm; for example,
+            // 25 000 / 1000 = 25 mm.
+            position = pos / AxisPulseEquiv(axisNo);
             return result;
         }
         catch
@@ -819,7 +820,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         try
         {
-            float pos = (float)(position * PulseEquiv);
+            float pos = (float)(position * AxisPulseEquiv(axisNo));
             return ZAux.ZAux_Direct_SetDpos(_handle, axisNo, pos);
         }
         catch
@@ -837,7 +838,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         {
             float spd = 0;
             int result = ZAux.ZAux_Direct_GetVpSpeed(_handle, axisNo, ref spd);
-            speed = spd / PulseEquiv;
+            speed = spd / AxisPulseEquiv(axisNo);
             return result;
         }
         catch
@@ -1171,7 +1172,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         {
             float pos = 0;
             int result = ZAux.ZAux_Direct_GetDpos(_handle, axisNo, ref pos);
-            position = pos / PulseEquiv;
+            position = pos / AxisPulseEquiv(axisNo);
             return result;
         }
         catch
