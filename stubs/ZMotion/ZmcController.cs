@@ -192,21 +192,23 @@ internal sealed class ZmcController
     }
 
     /// <summary>
-    /// 在 BASE 两轴上走圆弧：圆心与终点相对当前位置，1 为顺时针，-1 为逆时针；终点与起点重合时走整圆。
+    /// 在 BASE 两轴上走圆弧：终点与圆心相对当前位置，1 为顺时针，0 为逆时针；终点与起点重合时走整圆。
     /// </summary>
-    private int Arc(double centreX, double centreY, double endX, double endY, int direction)
+    private int Arc(double endX, double endY, double centreX, double centreY, int direction)
     {
         var x = _axes[_baseX];
         var y = _axes[_baseY];
         double startRadius = Math.Sqrt(centreX * centreX + centreY * centreY);
         double endRadius = Math.Sqrt((endX - centreX) * (endX - centreX) + (endY - centreY) * (endY - centreY));
         double speed = x.Values["SPEED"];
-        if (direction is not (1 or -1) || startRadius == 0 || endRadius == 0 || speed <= 0) return InvalidArgument;
+        if (direction is not (1 or 0) || startRadius == 0 || endRadius == 0 || speed <= 0) return InvalidArgument;
 
+        // Counter-clockwise turns the angle up, clockwise down.
+        int sense = direction == 1 ? -1 : 1;
         double startAngle = Math.Atan2(-centreY, -centreX);
-        double turn = ((-direction * (Math.Atan2(endY - centreY, endX - centreX) - startAngle)) % Math.Tau + Math.Tau) % Math.Tau;
+        double turn = ((sense * (Math.Atan2(endY - centreY, endX - centreX) - startAngle)) % Math.Tau + Math.Tau) % Math.Tau;
         if (turn < 1e-9) turn = Math.Tau;
-        double sweep = -direction * turn;
+        double sweep = sense * turn;
         double duration = (startRadius + endRadius) / 2 * turn / speed;
         double originX = x.Position + centreX;
         double originY = y.Position + centreY;

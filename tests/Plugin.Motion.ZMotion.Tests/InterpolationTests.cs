@@ -22,24 +22,28 @@ public class InterpolationTests
     }
 
     [Fact]
-    public void ArcMove_Clockwise_TracesTheUpperHalfToTheEnd()
+    public void ArcMove_ClockwiseOut_CounterClockwiseBack_BothOverTheUpperHalf()
     {
         using var card = Connect();
-        var request = new ArcMoveRequest { AxisX = 0, AxisY = 1, CenterX = 10, CenterY = 0, EndX = 20, EndY = 0, Clockwise = true, Velocity = Fast };
+        var there = new ArcMoveRequest { AxisX = 0, AxisY = 1, CenterX = 10, CenterY = 0, EndX = 20, EndY = 0, Clockwise = true, Velocity = Fast };
+        var back = new ArcMoveRequest { AxisX = 0, AxisY = 1, CenterX = -10, CenterY = 0, EndX = -20, EndY = 0, Clockwise = false, Velocity = Fast };
 
-        Assert.Equal(0, card.ArcMove(0, request));
-        double highest = 0;
-        var deadline = DateTime.UtcNow.AddSeconds(3);
-        while (card.GetAxisDone(0, out int done) == 0 && done == 0 && DateTime.UtcNow < deadline)
+        foreach (var (request, expectedX) in new[] { (there, 20.0), (back, 0.0) })
         {
-            card.GetPosition(1, out double y);
-            highest = Math.Max(highest, y);
-        }
+            Assert.Equal(0, card.ArcMove(0, request));
+            double highest = 0;
+            var deadline = DateTime.UtcNow.AddSeconds(3);
+            while (card.GetAxisDone(0, out int done) == 0 && done == 0 && DateTime.UtcNow < deadline)
+            {
+                card.GetPosition(1, out double y);
+                highest = Math.Max(highest, y);
+            }
 
-        card.GetPosition(0, out double endX);
-        card.GetPosition(1, out double endY);
-        Assert.Equal((20.0, 0.0), (Math.Round(endX, 3), Math.Round(endY, 3)));
-        Assert.InRange(highest, 9, 10.001);
+            card.GetPosition(0, out double endX);
+            card.GetPosition(1, out double endY);
+            Assert.Equal((expectedX, 0.0), (Math.Round(endX, 3), Math.Round(endY, 3)));
+            Assert.InRange(highest, 9, 10.001);
+        }
     }
 
     [Fact]

@@ -609,14 +609,15 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             float endY = (float)(request.EndY * AxisPulseEquiv(request.AxisY));
             float centerX = (float)(request.CenterX * AxisPulseEquiv(request.AxisX));
             float centerY = (float)(request.CenterY * AxisPulseEquiv(request.AxisY));
-            // Clockwise is sent as 1 and counter-clockwise as -1 in the last MOVECIRC argument.
-            int dir = request.Clockwise ? 1 : -1;
+            // MOVECIRC takes the end point, then the centre; clockwise is sent as 1 and
+            // counter-clockwise as 0 in the last argument.
+            int dir = request.Clockwise ? 1 : 0;
 
             _logger?.Debug($"[ZMotion] 圆弧插补: 轴=[{request.AxisX},{request.AxisY}], 终点=({request.EndX},{request.EndY}), 圆心=({request.CenterX},{request.CenterY}), 方向={(request.Clockwise ? "CW" : "CCW")}, 速度={request.Velocity.MaxVelocity}mm/s");
 
             // 使用 MOVECIRC 命令执行圆弧
             string cmd = $"BASE({request.AxisX},{request.AxisY})\n" +
-                        $"MOVECIRC({centerX:F4},{centerY:F4},{endX:F4},{endY:F4},{dir})";
+                        $"MOVECIRC({endX:F4},{endY:F4},{centerX:F4},{centerY:F4},{dir})";
 
             var cmdResult = new StringBuilder(256);
             int result = ZAux.ZAux_DirectCommand(_handle, cmd, cmdResult, 256);
