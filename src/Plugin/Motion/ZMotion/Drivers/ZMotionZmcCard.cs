@@ -482,8 +482,8 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         try
         {
             _logger?.Debug($"[ZMotion] 轴{axisNo} 减速停止");
-            // Cancel mode 2 is the decelerating stop, and 0 is used by AxisEStop. The deceleration
-            // argument is not sent in either case.
+            // Cancel mode 2 is the decelerating stop, and 3 (immediate) is used by AxisEStop. The
+            // deceleration argument is not sent in either case.
             int result = ZAux.ZAux_Direct_Single_Cancel(_handle, axisNo, 2);
 
             if (result != 0)
@@ -513,7 +513,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
         try
         {
             _logger?.Debug($"[ZMotion] 轴{axisNo} 急停");
-            int result = ZAux.ZAux_Direct_Single_Cancel(_handle, axisNo, 0);
+            int result = ZAux.ZAux_Direct_Single_Cancel(_handle, axisNo, 3);
 
             if (result != 0)
             {
@@ -541,7 +541,7 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
 
         _logger?.Warn("[ZMotion] 全局急停");
         // Home tracking is cleared for all axes only when the card accepts the rapid stop.
-        int result = ZAux.ZAux_Direct_Rapidstop(_handle, 0);
+        int result = ZAux.ZAux_Direct_Rapidstop(_handle, 3);
         if (result == 0) ClearHomeTrackingAll();
         return result;
     }
