@@ -291,18 +291,18 @@ public class ZMotionZmcCard : IMotionCard, IInterpolationMotionCard, IMultiAxisP
             _logger?.Debug($"[ZMotion] 轴{axisNo} 绝对运动 -> {position}mm, 速度={maxVelocity}mm/s");
 
             // 设置起始速度
-            int ret1 = ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * AxisPulseEquiv(axisNo)));
+            ZAux.ZAux_Direct_SetLspeed(_handle, axisNo, (float)(startVelocity * AxisPulseEquiv(axisNo)));
 
             // 设置速度
-            int ret2 = ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(maxVelocity * AxisPulseEquiv(axisNo)));
+            ZAux.ZAux_Direct_SetSpeed(_handle, axisNo, (float)(maxVelocity * AxisPulseEquiv(axisNo)));
 
             // 设置加速度
             float accel = acceleration > 0 ? (float)(acceleration * AxisPulseEquiv(axisNo)) : DefaultAccel;
-            int ret3 = ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
+            ZAux.ZAux_Direct_SetAccel(_handle, axisNo, accel);
 
             // 设置减速度
             float decel = deceleration > 0 ? (float)(deceleration * AxisPulseEquiv(axisNo)) : DefaultDecel;
-            int ret4 = ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
+            ZAux.ZAux_Direct_SetDecel(_handle, axisNo, decel);
 
             // 执行绝对运动
             float targetPos = (float)(position * AxisPulseEquiv(axisNo));
